@@ -679,9 +679,8 @@ namespace VOD_Control
 			}
 			else
 			{
-				// Only the text between the first and second '=' is kept. For example, "dtstr=a=b"
-				// stores "a".
-				string[] str=strData.Split('=');
+				// All that follows the first '=' is kept. For example, "dtstr=a=b" stores "a=b".
+				string[] str=strData.Split(new char[]{'='},2);
 				if(str.Length<2)
 					return;
 				if(str[0]=="dtstr")
@@ -781,14 +780,14 @@ namespace VOD_Control
 		//在DataTable对象中查找
 		private void btsearch_Click(object sender, System.EventArgs e)
 		{
-			if(searchtext.Text=="")
+			if(searchtext.Text.Trim()=="")
 			{
 				MessageBox.Show("请输入歌名或歌手！");
 			}
 			else
 			{
-				// The match is a substring search on the trimmed text. An empty box is stopped
-				// above, but text made only of spaces trims to "" and lists every song.
+				// The match is a substring search on the trimmed text. A box that is empty or
+				// made only of spaces is stopped above.
 				DataRow[] drs=dt.Select("song like '%"+EscapeLikeValue(searchtext.Text.Trim())+"%'");
 				l2.Items.Clear();
 				foreach(DataRow dr in drs)
