@@ -236,7 +236,7 @@ namespace VOD_Control.Tests
 				Assert.Empty(rig.List("l1").Items);
 				Assert.Empty(rig.List("l2").Items);
 				Assert.Empty(rig.List("l3").Items);
-				rig.Connected(rig.listener, "two.mp3");
+				rig.Connected("two.mp3");
 				Assert.Equal(new[] { "two.mp3" }, Items(rig.List("l2")));
 			}
 		}

@@ -17,7 +17,6 @@ namespace VOD_Control.Tests
 		public ControlFrm form;
 		public TcpListener listener;
 		TcpClient player;
-		string received = "";
 		List<TcpClient> clients = new List<TcpClient>();
 
 		public Rig(params string[] songs)
@@ -25,7 +24,7 @@ namespace VOD_Control.Tests
 			listener = Listen();
 			form = new ControlFrm();
 			form.Show();
-			Connected(listener, songs);
+			Connected(songs);
 		}
 
 		//在本机任意端口监听，并让 Config.ini 指向它
@@ -38,14 +37,13 @@ namespace VOD_Control.Tests
 		}
 
 		//接受控制器的连接并像播放器一样发送歌曲列表
-		public void Connected(TcpListener listener, params string[] songs)
+		public void Connected(params string[] songs)
 		{
 			var accept = listener.AcceptTcpClientAsync();
 			Pump(() => accept.IsCompleted);
 			player = accept.Result;
 			Pump(() => Field<TcpClient>("client").Connected);
 			clients.Add(Field<TcpClient>("client"));
-			received = "";
 			Send("SendStart");
 			Pump(() => false, 200);
 			foreach (string song in songs)
@@ -67,6 +65,7 @@ namespace VOD_Control.Tests
 		{
 			NetworkStream stream = player.GetStream();
 			byte[] buffer = new byte[4096];
+			string received = "";
 			Func<bool> read = () =>
 			{
 				while (stream.DataAvailable)
@@ -75,9 +74,7 @@ namespace VOD_Control.Tests
 			};
 			Pump(() => { read(); return received.Contains(expected); });
 			Pump(read, 200);
-			string text = received;
-			received = "";
-			return text;
+			return received;
 		}
 
 		public static void Pump(Func<bool> done, int milliseconds = 5000)
