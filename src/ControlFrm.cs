@@ -4,6 +4,7 @@ namespace VOD_Control
 	using System.IO;
 	using System.Net;
 	using System.Text;
+	using System.Text.RegularExpressions;
 	using System.Drawing;
 	using System.Data;
 	using System.Net.Sockets;
@@ -55,6 +56,8 @@ namespace VOD_Control
 		private Button button5;
 		private TcpClient client;
 		private NetworkStream networkStream;	//数据信息流
+		private Decoder decoder;	//跨读取保留半个 UTF-8 字符
+		private string lastMsg="";	//上一次读取的最后一条消息，可能只收到一半
 		public ControlFrm()
 		{
 			//
@@ -567,7 +570,7 @@ namespace VOD_Control
         private void Start()
         {
             //读取配置文件
-            StreamReader file;
+            StreamReader file = null;
             try
             {
                 // Config.ini holds the player IP on its first line and the port on its second,
@@ -580,6 +583,8 @@ namespace VOD_Control
             }
             catch
             {
+                if (file != null)
+                    file.Close();
                 MessageBox.Show("找不到配置文件 Config.ini ");
                 return;
             }
@@ -594,11 +599,22 @@ namespace VOD_Control
             voice_Cur.Value = 50;
             voice_cbLeftRight.Checked = true;
             play_SongName.Text = "当前播放的歌曲名称";
+            lastMsg = "";
             //
+            //关闭原来的连接
+            if (client != null)
+                client.Close();
             client = new TcpClient(AddressFamily.InterNetwork);
-            IPAddress ip = IPAddress.Parse(player_ip.Text);
-            //开始连接服务器以异步读取网络流中的数据，即从远程服务器中读取数据到本地
-            client.BeginConnect(ip, int.Parse(player_port.Text), new AsyncCallback(RequestCallBack), client);
+            try
+            {
+                IPAddress ip = IPAddress.Parse(player_ip.Text);
+                //开始连接服务器以异步读取网络流中的数据，即从远程服务器中读取数据到本地
+                client.BeginConnect(ip, int.Parse(player_port.Text), new AsyncCallback(RequestCallBack), client);
+            }
+            catch (Exception ex)
+            {
+                MessageBox.Show("未能连接到播放器，原因：" + ex.Message);
+            }
         }
 		//连接服务器，异步读取网络流中的数据，即从远程服务器中读取数据到本地
         private void RequestCallBack(IAsyncResult ar)
@@ -610,6 +626,7 @@ namespace VOD_Control
                 client.EndConnect(ar);
                 //创建一个数据流，用来从TCP连接中读取数据到本地
                 networkStream = client.GetStream();
+                decoder = Encoding.UTF8.GetDecoder();
                 //创建一个ReadOnjec对象，用来将从网络中接收到的数据保存到本地
                 ReadObject readObject = new ReadObject(networkStream, client.ReceiveBufferSize);
                 //开始将流中数据读取到本地
@@ -626,15 +643,37 @@ namespace VOD_Control
 			try
 			{
 				ReadObject readObject=(ReadObject)ar.AsyncState;
-				// Each chunk that arrives is decoded on its own and passed to SetDt as one whole
-				// message. A message split across two reads, or two messages in one read, will not
-				// match SetDt's format.
+				// Messages have no delimiter, so a read may hold several of them or only part of
+				// one. The text is split before each "SendStart" and "dtstr=", and SetDt runs on the
+				// UI thread. A read that does not begin with a message continues the last message
+				// of the read before, so that message is taken back and joined with it.
 				int intBytes=readObject.netStream.EndRead(ar);
-				this.SetDt(Encoding.UTF8.GetString(readObject.bytes,0,intBytes));
+				//播放器关闭了连接，不再读取
+				if(intBytes==0)
+					return;
+				char[] chars=new char[Encoding.UTF8.GetMaxCharCount(intBytes)];
+				string text=new string(chars,0,decoder.GetChars(readObject.bytes,0,intBytes,chars,0));
+				this.BeginInvoke((MethodInvoker)delegate
+				{
+					if(!Regex.IsMatch(text,"^(SendStart|dtstr=)"))
+					{
+						if(lastMsg.StartsWith("dtstr="))
+						{
+							dt.Rows.RemoveAt(dt.Rows.Count-1);
+							l2.Items.Remove(lastMsg.Substring(6));
+						}
+						text=lastMsg+text;
+					}
+					foreach(string msg in Regex.Split(text,"(?=SendStart|dtstr=)"))
+					{
+						lastMsg=msg;
+						this.SetDt(msg);
+					}
+				});
                 //创建一个ReadOnjec对象，用来将从网络中接收到的数据保存到本地
-                readObject = new ReadObject(networkStream, client.ReceiveBufferSize);
+                readObject = new ReadObject(readObject.netStream, client.ReceiveBufferSize);
                 //开始将流中数据读取到本地
-                networkStream.BeginRead(readObject.bytes, 0, readObject.bytes.Length, new AsyncCallback(ReadCallBack), readObject);
+                readObject.netStream.BeginRead(readObject.bytes, 0, readObject.bytes.Length, new AsyncCallback(ReadCallBack), readObject);
 			}
 			catch
 			{

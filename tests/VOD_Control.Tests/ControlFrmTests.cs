@@ -2,7 +2,10 @@ namespace VOD_Control.Tests
 {
 	using System;
 	using System.IO;
+	using System.Diagnostics;
 	using System.Linq;
+	using System.Text;
+	using System.Threading;
 	using System.Windows.Forms;
 	using Xunit;
 
@@ -27,6 +30,9 @@ namespace VOD_Control.Tests
 			Rig.Listen().Stop();
 			using (ControlFrm form = new ControlFrm())
 				Assert.StartsWith("未能连接到播放器，原因：", Rig.Box(form.Show));
+			File.WriteAllText("Config.ini", "player\n10001\n");
+			using (ControlFrm form = new ControlFrm())
+				Assert.StartsWith("未能连接到播放器，原因：", Rig.Box(form.Show));
 		}
 
 		[Fact]
@@ -36,12 +42,25 @@ namespace VOD_Control.Tests
 			{
 				Assert.Equal(new[] { "刘德华-冰雨.mp3", "a=b.mp3" }, Items(rig.List("l2")));
 				Assert.Equal("歌曲数：2", rig.Text("songsnum"));
+				rig.Field<TabControl>("tabControl1").SelectedTab = rig.Field<TabPage>("tabPage2");
 				rig.Send("SendStart");
 				Rig.Pump(() => rig.List("l2").Items.Count == 0);
-				rig.Send("dtstr=other.mp3");
-				Rig.Pump(() => rig.List("l2").Items.Count > 0);
-				Assert.Equal(new[] { "other.mp3" }, Items(rig.List("l2")));
-				Assert.Equal("歌曲数：1", rig.Text("songsnum"));
+				//两条消息粘在一次读取里，一条消息在汉字中间被拆成两次读取
+				rig.Send("dtstr=other.mp3dtstr=more.mp3");
+				Rig.Pump(() => rig.List("l2").Items.Count > 1);
+				byte[] split = Encoding.UTF8.GetBytes("dtstr=周杰伦.mp3");
+				rig.player.GetStream().Write(split, 0, 8);
+				Rig.Pump(() => false, 200);
+				rig.player.GetStream().Write(split, 8, split.Length - 8);
+				Rig.Pump(() => false, 200);
+				Assert.Equal(new[] { "other.mp3", "more.mp3", "周杰伦.mp3" }, Items(rig.List("l2")));
+				Assert.Equal("歌曲数：3", rig.Text("songsnum"));
+				//播放器关闭连接后，控制器不再空转读取
+				rig.player.Close();
+				Thread.Sleep(200);
+				TimeSpan cpu = Process.GetCurrentProcess().TotalProcessorTime;
+				Thread.Sleep(1000);
+				Assert.True(Process.GetCurrentProcess().TotalProcessorTime - cpu < TimeSpan.FromMilliseconds(500));
 			}
 		}
 

@@ -16,11 +16,13 @@ namespace VOD_Control.Tests
 		const BindingFlags Private = BindingFlags.NonPublic | BindingFlags.Instance;
 		public ControlFrm form;
 		public TcpListener listener;
-		TcpClient player;
+		public TcpClient player;
 		List<TcpClient> clients = new List<TcpClient>();
 
 		public Rig(params string[] songs)
 		{
+			//像在调试器下一样，控件在别的线程上被改动就抛出异常
+			Control.CheckForIllegalCrossThreadCalls = true;
 			listener = Listen();
 			form = new ControlFrm();
 			form.Show();
@@ -161,6 +163,7 @@ namespace VOD_Control.Tests
 			foreach (TcpClient client in clients)
 				client.Close();
 			form.Dispose();
+			Control.CheckForIllegalCrossThreadCalls = false;
 			player.Close();
 			listener.Stop();
 		}
