@@ -627,7 +627,7 @@ namespace VOD_Control
                 //创建一个数据流，用来从TCP连接中读取数据到本地
                 networkStream = client.GetStream();
                 decoder = Encoding.UTF8.GetDecoder();
-                //创建一个ReadOnjec对象，用来将从网络中接收到的数据保存到本地
+                //创建一个ReadObject对象，用来将从网络中接收到的数据保存到本地
                 ReadObject readObject = new ReadObject(networkStream, client.ReceiveBufferSize);
                 //开始将流中数据读取到本地
                 networkStream.BeginRead(readObject.bytes, 0, readObject.bytes.Length, new AsyncCallback(ReadCallBack), readObject);
@@ -670,7 +670,7 @@ namespace VOD_Control
 						this.SetDt(msg);
 					}
 				});
-                //创建一个ReadOnjec对象，用来将从网络中接收到的数据保存到本地
+                //创建一个ReadObject对象，用来将从网络中接收到的数据保存到本地
                 readObject = new ReadObject(readObject.netStream, client.ReceiveBufferSize);
                 //开始将流中数据读取到本地
                 readObject.netStream.BeginRead(readObject.bytes, 0, readObject.bytes.Length, new AsyncCallback(ReadCallBack), readObject);
@@ -706,7 +706,7 @@ namespace VOD_Control
 			{
 			}
 		}
-		//将远程服务器传来的数据转换成DateTable对象，便于处理和显示
+		//将远程服务器传来的数据转换成DataTable对象，便于处理和显示
 		private void SetDt(string	strData)
 		{
 			// "SendStart" marks the start of a fresh song list, so the table and the search view
