@@ -841,9 +841,9 @@ namespace VOD_Control
 		private void button5_Click(object sender, System.EventArgs e)
 		{
 			l2.Items.Clear();
-			foreach(DataRow drTmep in dt.Rows)
+			foreach(DataRow drTemp in dt.Rows)
 			{
-				l2.Items.Add(drTmep[0].ToString());
+				l2.Items.Add(drTemp[0].ToString());
 			}
 			songsnum.Text="歌曲数："+dt.Rows.Count;
 		}
@@ -945,11 +945,11 @@ namespace VOD_Control
 			{
 				try
 				{
-					int index=l1.Items.Count;
-					if(index==0)return;
+					int count=l1.Items.Count;
+					if(count==0)return;
 					// Moves the selection to the next queued song, wrapping to the first. Unlike
 					// the P button, this leaves the song in the queue.
-					if(index>l1.SelectedIndex+1)
+					if(count>l1.SelectedIndex+1)
 						l1.SelectedIndex=l1.SelectedIndex+1;
 					else
 						l1.SelectedIndex=0;
