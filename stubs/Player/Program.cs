@@ -64,7 +64,7 @@ class Player
 	{
 		byte[] bytes = Encoding.UTF8.GetBytes(message);
 		stream.Write(bytes, 0, bytes.Length);
-		// The controller reads one message a read, so each one gets a write and a pause of its own.
+		// Each message gets a write and a short pause of its own, as a player sending its list over time.
 		Thread.Sleep(100);
 	}
 }
